@@ -28,12 +28,9 @@ namespace FixXml
 
             XmlDocument myXmlFile = new XmlDocument();
             LogWrite("Start to write to  "+ filename + "file. Info is"+ txt);
-            string tempStr = "";
-
             try
             {
-                tempStr = filename;
-                myXmlFile.Load(tempStr);
+                myXmlFile.Load(filename);
                 //Get all menu element from xml file
                 XmlNodeList myXmlNode = myXmlFile.SelectNodes("//configuration/minonex.wvh//pageFormat//menu");
                 //Go through all menu
@@ -54,7 +51,7 @@ namespace FixXml
                 }
                 // Set after Load, so it only affects how Save writes the document.
                 myXmlFile.PreserveWhitespace = false;
-                myXmlFile.Save(tempStr);
+                myXmlFile.Save(filename);
                 LogWrite("Writed to " + filename + "file.Info is" + txt);
             }
             catch (System.Xml.XmlException e)
