@@ -57,12 +57,12 @@ namespace FixXml
             catch (System.Xml.XmlException e)
             {
                 Console.WriteLine("File {0},{1}", filename, e.Message);
-                LogWrite("Error during write to " + filename + ",error is " + e.Message.ToString());
+                LogWrite("Error during write to " + filename + ",error is " + e.Message);
             }
             catch (System.Exception e)
             {
                 Console.WriteLine("File {0},{1}", filename, e.Message);
-                LogWrite("Error during write to " + filename + ",error is " + e.Message.ToString());
+                LogWrite("Error during write to " + filename + ",error is " + e.Message);
             }
 
 
