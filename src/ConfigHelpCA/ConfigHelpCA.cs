@@ -16,9 +16,8 @@ namespace  FixXml.ConfigHelpCA
             // CPInstallPath must end with a backslash, because each relative path below is
             // appended to it without a separator.
             string strInstallPath = myFix.getInstallPath();
-            // Not used afterwards; calling it only makes the registry lookup throw early if
-            // InstallPath is missing.
-            string logInstall = myFix.logPath();
+            // Called only so that the registry lookup throws early if InstallPath is missing.
+            myFix.logPath();
             // Each call stands alone. A missing or broken Web.config is only logged, so the
             // remaining files are still processed.
             myFix.FixFile(strInstallPath + "siteadmin\\serviceComponents\\w3svc\\Web.config", "help/siteadmin/Services/WebHosting/10.3.x/helpData.xml");
