@@ -32,9 +32,9 @@ namespace FixXml
             {
                 myXmlFile.Load(filename);
                 //Get all menu element from xml file
-                XmlNodeList myXmlNode = myXmlFile.SelectNodes("//configuration/minonex.wvh//pageFormat//menu");
+                XmlNodeList myMenuNodes = myXmlFile.SelectNodes("//configuration/minonex.wvh//pageFormat//menu");
                 //Go through all menu
-                foreach (XmlNode node in myXmlNode)
+                foreach (XmlNode node in myMenuNodes)
                 {
                     //Go through all attributes
                     foreach (XmlAttribute myXmlAttrib in node.Attributes)
